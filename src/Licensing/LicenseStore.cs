@@ -65,8 +65,8 @@ namespace Licensing
                     return new LicenseInfo { CustomerName = string.Empty };
                 }
 
-                // The second, third and fourth lines fill CustomerName, LicenseKey and ProductName
-                // in that order. A missing line becomes an empty string, and so does an empty
+                // The second, third and fourth lines fill LicenseKey, CustomerName and ProductName
+                // in that order, as Save writes them. A missing line becomes an empty string, and so does an empty
                 // Base64 line.
                 var licenseKey = text.Length > 1 ? Encoding.UTF8.GetString(Convert.FromBase64String(text[1])) : string.Empty;
                 var studioName = text.Length > 2 ? Encoding.UTF8.GetString(Convert.FromBase64String(text[2])) : string.Empty;
@@ -74,8 +74,8 @@ namespace Licensing
                 return new LicenseInfo
                 {
                     ExpiresAt = new DateTime(rawTicks),
-                    CustomerName = licenseKey,
-                    LicenseKey = studioName,
+                    CustomerName = studioName,
+                    LicenseKey = licenseKey,
                     ProductName = accountName
                 };
             }

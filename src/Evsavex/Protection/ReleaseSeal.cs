@@ -50,7 +50,7 @@ namespace Evsavex.Protection
         {
             using (SHA256 sha = SHA256.Create())
             {
-                byte[] domain = Encoding.UTF8.GetBytes(Resources.StringTable.GetString298());
+                byte[] domain = Encoding.UTF8.GetBytes(Domain);
                 sha.TransformBlock(domain, 0, domain.Length, domain, 0);
                 // BitConverter uses the machine's byte order, so sealing and verifying must share
                 // that order to produce the same digest.
@@ -147,7 +147,7 @@ namespace Evsavex.Protection
                     writer.Write(configData.Length);
                     writer.Write(signature.Length);
                     writer.Write(image.Length);
-                    writer.Write(Encoding.ASCII.GetBytes(Resources.StringTable.GetString312()));
+                    writer.Write(Encoding.ASCII.GetBytes(Marker));
                 }
             }
         }
@@ -170,7 +170,7 @@ namespace Evsavex.Protection
                     // size a 3072-bit key produces), a config of 1 to 4096 bytes, and an image of
                     // at least 512 bytes. Image, config, signature and footer must also add up to
                     // the file length, so the file holds nothing outside these parts.
-                    if (Encoding.ASCII.GetString(Exact(stream, 8)) != Resources.StringTable.GetString312() ||
+                    if (Encoding.ASCII.GetString(Exact(stream, 8)) != Marker ||
                         configLength < 1 || configLength > 4096 || signatureLength != 384 ||
                         imageLength < 512 || imageLength > stream.Length - FooterLength ||
                         imageLength + configLength + signatureLength + FooterLength != stream.Length)
