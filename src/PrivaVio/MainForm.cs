@@ -36,6 +36,7 @@ namespace PrivaVio
         private readonly Label _license;
         private readonly WindowChromeButton _maximize;
         private Point _dragStart;
+        private bool _gating;
         /// <summary>
         /// Set by the licence gate; until then it has passed, so the card stays paused.
         /// </summary>
@@ -162,6 +163,9 @@ namespace PrivaVio
             side.Controls.Add(Manual);
             side.Controls.Add(Platform);
 
+            // While the activation dialog is open the gate alone closes the window, once the
+            // dialog has returned; a blocked key's Application.Exit closes only the dialog.
+            FormClosing += delegate(object sender, FormClosingEventArgs e) { e.Cancel = _gating; };
             Shown += delegate
             {
                 var stored = LicenseStore.Load();
@@ -172,9 +176,13 @@ namespace PrivaVio
                 }
                 using (var dialog = new LicenseActivationDialog(new LicenseClient(), stored.LicenseKey))
                 {
-                    if (dialog.ShowDialog(this) != DialogResult.OK)
+                    _gating = true;
+                    var result = dialog.ShowDialog(this);
+                    _gating = false;
+                    if (result != DialogResult.OK)
                     {
                         Close();
+                        Application.Exit();
                         return;
                     }
                     ShowLicense(dialog.GetLicensee(), dialog.GetLicenseTag(), dialog.GetExpiryDate());
