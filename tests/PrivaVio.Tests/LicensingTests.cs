@@ -101,17 +101,11 @@ namespace PrivaVio.Tests
             LicenseClient.LoadConfig(server.Sealed);
         }
 
-        internal static T Find<T>(Control parent, Func<T, bool> match) where T : Control
-        {
-            return parent.Controls.Cast<Control>().SelectMany(child => new[] { child as T }.Concat(new[] { Find(child, match) }))
-                .FirstOrDefault(control => control != null && match(control));
-        }
-
         private static LicenseActivationDialog Activate(string key)
         {
             var dialog = new LicenseActivationDialog(new LicenseClient(), key);
             dialog.Show();
-            Find<Button>(dialog, button => button.Name == StringTable.GetString202()).PerformClick();
+            TestForms.Find<Button>(dialog, button => button.Name == StringTable.GetString202()).PerformClick();
             return dialog;
         }
 
@@ -120,7 +114,7 @@ namespace PrivaVio.Tests
         {
             using (var dialog = Activate("SOME-KEY"))
             {
-                var status = Find<Label>(dialog, label => label.Text.Contains("SOME-KEY"));
+                var status = TestForms.Find<Label>(dialog, label => label.Text.Contains("SOME-KEY"));
                 Assert.NotNull(status);
                 Assert.Equal(System.Drawing.Color.FromArgb(176, 73, 64), status.ForeColor);
             }
@@ -131,13 +125,9 @@ namespace PrivaVio.Tests
         {
             var path = LicenseStoreTests.UseStore();
             LicenseStore.Save(DateTime.Now.AddDays(-1), LicenceServer.BlockedKey, "Licensee", "Tag");
-            using (var timer = new Timer { Interval = 200 })
-            {
-                // The notice is modal; the test closes it as a user would.
-                timer.Tick += delegate { foreach (var form in Application.OpenForms.OfType<MessageDialog>().ToList()) form.Close(); };
-                timer.Start();
+            using (TestForms.CloseWhenOpen<MessageDialog>())
                 Activate(LicenceServer.BlockedKey).Dispose();
-            }
+            TestForms.TakeQuit();
             Assert.False(File.Exists(path));
         }
 
