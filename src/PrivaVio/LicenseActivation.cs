@@ -181,6 +181,9 @@ namespace PrivaVio
                 AccessibleName = StringTable.GetString188()
             };
             keyBox.Controls.Add(_key);
+            // Repaints the border whenever focus enters or leaves the key.
+            _key.GotFocus += delegate { keyBox.Invalidate(); };
+            _key.LostFocus += delegate { keyBox.Invalidate(); };
             _show = new ContactActionButton
             {
                 Name = StringTable.GetString191(),
