@@ -26,11 +26,11 @@ namespace PrivaVio
         /// </summary>
         int sampleSize = 0, streak = 0, warmupCount = 0, warmupTarget = 4, spin = 0;
         /// <summary>
-        /// isInWarmup is true in the warm-up, paused and revealed states, and false only while a
+        /// isRevealed is true in the warm-up, paused and revealed states, and false only while a
         /// prediction is sealed. OnPaint treats true as "show the value", and the timer treats
         /// false as "reveal still pending".
         /// </summary>
-        bool isInWarmup = false, showAsPaused = false;
+        bool isRevealed = false, showAsPaused = false;
         char predictedValue = '—';
         int confidenceScore = 50;
         string detectedRule = string.Empty;
@@ -43,7 +43,7 @@ namespace PrivaVio
         readonly System.Windows.Forms.Timer animationTimer;
         /// <summary>
         /// Raised from the timer tick on the UI thread. It fires at most once per SetPrediction
-        /// call, because the tick sets isInWarmup before raising it, and only SetPrediction clears
+        /// call, because the tick sets isRevealed before raising it, and only SetPrediction clears
         /// that flag.
         /// </summary>
         public event EventHandler PredictionRevealed;
@@ -56,7 +56,7 @@ namespace PrivaVio
             animationTimer = new System.Windows.Forms.Timer { Interval = 420 };
             // spin cycles 0→1→2→0. The reveal needs sampleSize > 0, so a prediction built from
             // zero samples stays sealed and never raises the event.
-            animationTimer.Tick += delegate { spin = (spin + 1) % 3; if (!isInWarmup && sampleSize > 0 && DateTime.UtcNow >= revealUtc) { isInWarmup = true; if (PredictionRevealed != null) PredictionRevealed(this, EventArgs.Empty); } Invalidate(); };
+            animationTimer.Tick += delegate { spin = (spin + 1) % 3; if (!isRevealed && sampleSize > 0 && DateTime.UtcNow >= revealUtc) { isRevealed = true; if (PredictionRevealed != null) PredictionRevealed(this, EventArgs.Empty); } Invalidate(); };
             animationTimer.Start();
         }
         public void SetPrediction(char value, int score, int sampleSize, int streak, string detectedRule)
@@ -64,20 +64,20 @@ namespace PrivaVio
             // The score is clamped to 0..99, e.g. 120 becomes 99 and -5 becomes 0, so the
             // confidence bar never runs past its track.
             predictedValue = value; confidenceScore = Math.Max(0, Math.Min(99, score)); this.sampleSize = sampleSize; this.streak = streak;
-            warmupCount = 0; showAsPaused = false; this.detectedRule = detectedRule ?? string.Empty; isInWarmup = false;
+            warmupCount = 0; showAsPaused = false; this.detectedRule = detectedRule ?? string.Empty; isRevealed = false;
             // With samples, the reveal falls 1800 ms ahead. Because the check runs only on ticks,
             // the card flips on the first tick at or after that moment, roughly 1.8 to 2.2 s
             // later. With zero samples the time is now, but the tick still never reveals.
-            revealUtc = DateTime.UtcNow.AddMilliseconds(sampleSize == 0 ? (double)0 : 1800);
+            revealUtc = DateTime.UtcNow.AddMilliseconds(sampleSize == 0 ? 0 : 1800);
             Invalidate();
         }
         public void SetWarmup(int count, int target)
         {
             // sampleSize 0 selects OnPaint's no-data texts. A positive warmupCount then chooses
-            // the progress wording over the idle wording. isInWarmup true means the confidence
+            // the progress wording over the idle wording. isRevealed true means the confidence
             // figure shows 50.
             predictedValue = '—'; confidenceScore = 50; sampleSize = 0; streak = 0; warmupCount = count; warmupTarget = target;
-            showAsPaused = false; detectedRule = string.Empty; isInWarmup = true; Invalidate();
+            showAsPaused = false; detectedRule = string.Empty; isRevealed = true; Invalidate();
         }
         /// <summary>
         /// Uses the same default reason that the field starts with.
@@ -88,9 +88,9 @@ namespace PrivaVio
             // sampleSize keeps the recorded count, so OnPaint shows the paused texts instead of
             // the no-data ones. A recorded count of 0 still falls into the no-data branches.
             predictedValue = '—'; confidenceScore = 0; sampleSize = recorded; streak = 0; warmupCount = 0; showAsPaused = true;
-            // A null or empty reason falls back to the default. Setting isInWarmup true stops the
+            // A null or empty reason falls back to the default. Setting isRevealed true stops the
             // timer from ever raising PredictionRevealed while paused.
-            detectedRule = string.Empty; pauseReason = string.IsNullOrEmpty(reason) ? StringTable.GetString61() : reason; isInWarmup = true;
+            detectedRule = string.Empty; pauseReason = string.IsNullOrEmpty(reason) ? StringTable.GetString61() : reason; isRevealed = true;
             Invalidate();
         }
         protected override void OnPaint(PaintEventArgs e)
@@ -120,23 +120,23 @@ namespace PrivaVio
             Color accent = predictedValue == '闲' ? Color.FromArgb(91, 132, 255) : predictedValue == '庄' ? Color.FromArgb(244, 91, 86) : Color.FromArgb(198, 146, 55);
             // Checks run in order. No samples or paused shows the placeholder. Otherwise the value
             // appears once revealed, and the sealed text appears before that.
-            string prediction = sampleSize == 0 || showAsPaused ? StringTable.GetString234() : (isInWarmup ? predictedValue.ToString() : StringTable.GetString233());
-            using (Font bigFont = new Font(StringTable.GetString4(), isInWarmup ? 28 : 27, FontStyle.Bold))
-            using (SolidBrush bigBrush = new SolidBrush(isInWarmup ? accent : Color.FromArgb(184, 128, 40))) g.DrawString(prediction, bigFont, bigBrush, 14, 55);
+            string prediction = sampleSize == 0 || showAsPaused ? StringTable.GetString234() : (isRevealed ? predictedValue.ToString() : StringTable.GetString233());
+            using (Font bigFont = new Font(StringTable.GetString4(), isRevealed ? 28 : 27, FontStyle.Bold))
+            using (SolidBrush bigBrush = new SolidBrush(isRevealed ? accent : Color.FromArgb(184, 128, 40))) g.DrawString(prediction, bigFont, bigBrush, 14, 55);
             // Subtitle precedence: no-data (with or without warm-up progress), then paused, then
             // revealed, then sealed.
             using (Font label = new Font(StringTable.GetString4(), 9, FontStyle.Bold))
-            using (SolidBrush labelBrush = new SolidBrush(Color.FromArgb(92, 108, 119))) g.DrawString(sampleSize == 0 ? (warmupCount > 0 ? StringTable.GetString239() : StringTable.GetString238()) : (showAsPaused ? StringTable.GetString237() : (isInWarmup ? StringTable.GetString236() : StringTable.GetString235())), label, labelBrush, 57, 67);
-            // The score with its suffix shows only when isInWarmup is set and the card is not
+            using (SolidBrush labelBrush = new SolidBrush(Color.FromArgb(92, 108, 119))) g.DrawString(sampleSize == 0 ? (warmupCount > 0 ? StringTable.GetString239() : StringTable.GetString238()) : (showAsPaused ? StringTable.GetString237() : (isRevealed ? StringTable.GetString236() : StringTable.GetString235())), label, labelBrush, 57, 67);
+            // The score with its suffix shows only when isRevealed is set and the card is not
             // paused. That includes warm-up, where the score is the reset 50.
-            using (Font conf = new Font(StringTable.GetString7(), 17, FontStyle.Bold)) using (SolidBrush confBrush = new SolidBrush(Color.FromArgb(27, 42, 54))) g.DrawString((isInWarmup && !showAsPaused ? confidenceScore.ToString() + StringTable.GetString240() : StringTable.GetString234()), conf, confBrush, Width - 70, 55);
+            using (Font conf = new Font(StringTable.GetString7(), 17, FontStyle.Bold)) using (SolidBrush confBrush = new SolidBrush(Color.FromArgb(27, 42, 54))) g.DrawString((isRevealed && !showAsPaused ? confidenceScore.ToString() + StringTable.GetString240() : StringTable.GetString234()), conf, confBrush, Width - 70, 55);
             using (Font confLabel = new Font(StringTable.GetString4(), 7))
             using (SolidBrush confLabelBrush = new SolidBrush(Color.FromArgb(112,128,139))) g.DrawString(StringTable.GetString241(), confLabel, confLabelBrush, Width - 66, 78);
             // The grey track spans the width minus 14 px margins on each side.
             using (SolidBrush track = new SolidBrush(Color.FromArgb(232, 237, 240))) g.FillRectangle(track, 14, 102, Width-28, 5);
             // Revealed fill width is (Width−28)·score/100, multiplied before dividing. For
             // example, Width 300 and score 75 give 272·75/100 = 204 px.
-            if (isInWarmup && sampleSize > 0 && !showAsPaused) using (SolidBrush fill = new SolidBrush(accent)) g.FillRectangle(fill, 14, 102, (Width - 28) * confidenceScore / 100, 5);
+            if (isRevealed && sampleSize > 0 && !showAsPaused) using (SolidBrush fill = new SolidBrush(accent)) g.FillRectangle(fill, 14, 102, (Width - 28) * confidenceScore / 100, 5);
             else if (!showAsPaused && sampleSize > 0) { int x = 14 + spin * 11; using (SolidBrush pulse = new SolidBrush(Color.FromArgb(184,128,40))) g.FillRectangle(pulse, x, 102, 26, 5); }
             // Meta line: warm-up shows count and target, idle shows fixed text, active shows the
             // rule and sample count, and paused shows the recorded count followed by the pause
@@ -144,7 +144,7 @@ namespace PrivaVio
             using (Font metaFont = new Font(StringTable.GetString4(), 8)) using (SolidBrush meta = new SolidBrush(Color.FromArgb(92, 108, 119))) g.DrawString(sampleSize == 0 ? (warmupCount > 0 ? string.Concat(StringTable.GetString244(), warmupCount, StringTable.GetString247(), warmupTarget, StringTable.GetString248()) : StringTable.GetString246()) : (!showAsPaused ? detectedRule + StringTable.GetString242() + sampleSize + StringTable.GetString243() : string.Concat(StringTable.GetString244(), sampleSize, StringTable.GetString245(), pauseReason)), metaFont, meta, 14, 119);
             // Footer notice follows the same state order. Only the paused state shows the pause
             // reason here.
-            using (Font noticeFont = new Font(StringTable.GetString4(), 7)) using (SolidBrush notice = new SolidBrush(Color.FromArgb(126,140,149))) g.DrawString(sampleSize == 0 ? (warmupCount > 0 ? string.Concat(StringTable.GetString255(), warmupTarget, StringTable.GetString254()) : string.Concat(StringTable.GetString251(), warmupTarget, StringTable.GetString252())) : showAsPaused ? pauseReason : (isInWarmup ? StringTable.GetString250() : StringTable.GetString249()), noticeFont, notice, 14, 145);
+            using (Font noticeFont = new Font(StringTable.GetString4(), 7)) using (SolidBrush notice = new SolidBrush(Color.FromArgb(126,140,149))) g.DrawString(sampleSize == 0 ? (warmupCount > 0 ? string.Concat(StringTable.GetString255(), warmupTarget, StringTable.GetString254()) : string.Concat(StringTable.GetString251(), warmupTarget, StringTable.GetString252())) : showAsPaused ? pauseReason : (isRevealed ? StringTable.GetString250() : StringTable.GetString249()), noticeFont, notice, 14, 145);
         }
         protected override void Dispose(bool disposing)
         {
