@@ -114,12 +114,12 @@ namespace PrivaVio
             // Below these sizes the board stays blank white.
             if (Width < 20 || Height < 40) return;
 
-            int rows = 6, badgeHeight = 34, headerHeight = 34;
+            int rows = 6, headerHeight = 34;
             // The bead area takes the top 60% of the height, the streak grid starts after the
-            // second 34-pixel header, and derived is the height left over. Example: Height 300
+            // second 34-pixel header, and takes the height left over. Example: Height 300
             // gives bead 180, beads drawn from 34 to 180, the second header at 180, and the streak
             // grid from 214 with height 86.
-            int bead = (int)(Height * 0.6f), big = bead, small = big + headerHeight, derived = Height - headerHeight - bead;
+            int bead = (int)(Height * 0.6f), bigRoadTop = bead + headerHeight, bigRoadHeight = Height - headerHeight - bead;
 
             using (Pen divider = new Pen(Color.FromArgb(174, 184, 192), 1f))
                 g.DrawLine(divider, 0, bead, Width, bead);
@@ -127,9 +127,9 @@ namespace PrivaVio
             DrawHeader(g, Resources.StringTable.GetString295(), 0);
             // The bead grid sits below the first header, so its height is bead minus the header
             // height.
-            DrawBeadRoad(g, Width, badgeHeight, bead - badgeHeight, rows);
-            DrawHeader(g, Resources.StringTable.GetString296(), big);
-            DrawBigRoad(g, 0, small, Width, derived, rows);
+            DrawBeadRoad(g, Width, headerHeight, bead - headerHeight, rows);
+            DrawHeader(g, Resources.StringTable.GetString296(), bead);
+            DrawBigRoad(g, 0, bigRoadTop, Width, bigRoadHeight, rows);
         }
 
         private void DrawHeader(Graphics g, string title, int top)
@@ -196,8 +196,7 @@ namespace PrivaVio
                     g.DrawEllipse(shadow, x, y, diameter, diameter);
                 // The label comes from the string table: one entry for 'P', one for 'B', and a
                 // third for everything else.
-                string result_cjk = result == 'P' ? Resources.StringTable.GetString27() : (result == 'B' ? Resources.StringTable.GetString25() : Resources.StringTable.GetString29());
-                string label = result_cjk;
+                string label = result == 'P' ? Resources.StringTable.GetString27() : (result == 'B' ? Resources.StringTable.GetString25() : Resources.StringTable.GetString29());
                 // Font size follows the bead at 42% of its diameter, with a 7-point floor.
                 // MeasureString then centres the label inside the bead.
                 using (Font font = new Font(Resources.StringTable.GetString4(), Math.Max(7f, diameter * 0.42f), FontStyle.Bold))
@@ -315,7 +314,7 @@ namespace PrivaVio
             List<Point> anchors = GetBigRoadPoints();
             // Fewer than three streak points produce only the grid and title, with no marks.
             if (anchors.Count < 3) return;
-            List<Color> points = new List<Color>();
+            List<Color> marks = new List<Color>();
             foreach (Point p in anchors)
             {
                 if (p.X <= grid) continue;
@@ -326,9 +325,9 @@ namespace PrivaVio
                     // grid+1 back are compared; if either column is empty, the point is skipped.
                     // Example: with grid 1, a point in column 3 compares the deepest rows of
                     // columns 2 and 1.
-                    int leftColumn = ColumnDepth(anchors, p.X - 1), referenceColumn = ColumnDepth(anchors, p.X - grid - 1);
-                    if (leftColumn < 0 || referenceColumn < 0) continue;
-                    same = leftColumn == referenceColumn;
+                    int leftDepth = ColumnDepth(anchors, p.X - 1), referenceDepth = ColumnDepth(anchors, p.X - grid - 1);
+                    if (leftDepth < 0 || referenceDepth < 0) continue;
+                    same = leftDepth == referenceDepth;
                 }
                 else
                 {
@@ -337,23 +336,23 @@ namespace PrivaVio
                     bool leftPoint = HasCell(anchors, p.X - 1, p.Y), referencePoint = HasCell(anchors, p.X - grid - 1, p.Y);
                     same = leftPoint == referencePoint;
                 }
-                points.Add(same ? Banker : Player);
+                marks.Add(same ? Banker : Player);
             }
             // Marks sit on a 16-pixel pitch starting 48 pixels from the left, which leaves room
             // for the title.
             int spacing = 16, columns = Math.Max(1, (width - 52) / spacing), rows = Math.Max(1, (height - 4) / spacing);
             int column = 0, row = 0; Color current = Color.Empty;
-            foreach (Color point in points)
+            foreach (Color mark in marks)
             {
                 // A colour change starts a new column at the top, and a repeat moves down. Once
                 // the last row is reached, further repeats move right along that bottom row.
-                if (current == Color.Empty) current = point;
-                else if (point != current) { column++; row = 0; current = point; }
+                if (current == Color.Empty) current = mark;
+                else if (mark != current) { column++; row = 0; current = mark; }
                 else if (row < rows - 1) row++; else column++;
                 // Marks past the last column are dropped, but the loop keeps going.
                 if (column >= columns) continue;
                 float diameter = Math.Min(10, spacing - 3);
-                using (Pen pen = new Pen(point, 1.6f))
+                using (Pen pen = new Pen(mark, 1.6f))
                     g.DrawEllipse(pen, left + 48 + column * spacing + (spacing - diameter) / 2f,
                         top + 2 + row * spacing + (spacing - diameter) / 2f, diameter, diameter);
             }
@@ -382,13 +381,13 @@ namespace PrivaVio
             HashSet<string> occupied = new HashSet<string>();
             int column = -1, row = 0, firstColumn = -1; char previous = '\0'; bool vertical = false;
             if (Results == null) return anchors;
-            for (int result = 0; result < Results.Count; result++)
+            for (int index = 0; index < Results.Count; index++)
             {
                 // Ties take no cell and do not break a streak, since previous still holds the last
                 // non-tie.
-                if (Results[result] == 'T') continue;
+                if (Results[index] == 'T') continue;
                 if (previous == 0) { column = 0; row = 0; firstColumn = column; }
-                else if (Results[result] != previous)
+                else if (Results[index] != previous)
                 {
                     column = firstColumn + 1; row = 0;
                     while (occupied.Contains(CellKey(column, row))) column++;
@@ -415,8 +414,8 @@ namespace PrivaVio
                 }
                 // occupied records every placed cell so that later streaks route around it.
                 occupied.Add(CellKey(column, row));
-                anchors[result] = new Point(column, row);
-                previous = Results[result];
+                anchors[index] = new Point(column, row);
+                previous = Results[index];
             }
             return anchors;
         }
@@ -426,8 +425,8 @@ namespace PrivaVio
         /// </summary>
         private int ColumnDepth(List<Point> anchors, int column)
         {
-            List<Point> rows = anchors.Where(point => point.X == column).ToList();
-            return rows.Count == 0 ? -1 : rows.Max(point => point.Y);
+            List<Point> points = anchors.Where(point => point.X == column).ToList();
+            return points.Count == 0 ? -1 : points.Max(point => point.Y);
         }
 
         private bool HasCell(List<Point> anchors, int column, int row)
@@ -440,12 +439,12 @@ namespace PrivaVio
         /// 20 gives 5.4 pixels. The Banker dot sits at the top-left corner of the bead's box and
         /// the Player dot at the bottom-right.
         /// </summary>
-        private void DrawPairs(Graphics g, int result, float x, float y, float diameter)
+        private void DrawPairs(Graphics g, int index, float x, float y, float diameter)
         {
-            if (BankerPairs != null && BankerPairs.Contains(result))
+            if (BankerPairs != null && BankerPairs.Contains(index))
                 using (SolidBrush pair = new SolidBrush(Banker))
                     g.FillEllipse(pair, x, y, Math.Max(4f, diameter * 0.27f), Math.Max(4f, diameter * 0.27f));
-            if (PlayerPairs != null && PlayerPairs.Contains(result))
+            if (PlayerPairs != null && PlayerPairs.Contains(index))
                 using (SolidBrush pair = new SolidBrush(Player))
                     g.FillEllipse(pair, x + diameter - Math.Max(4f, diameter * 0.27f), y + diameter - Math.Max(4f, diameter * 0.27f),
                         Math.Max(4f, diameter * 0.27f), Math.Max(4f, diameter * 0.27f));
