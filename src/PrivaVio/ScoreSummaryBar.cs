@@ -110,10 +110,10 @@ namespace PrivaVio
             // Percentages of Width where columns start. The loop skips the 0 and 100 ends, so with
             // Width 800 dividers fall at x 184, 376 and 608, matching the stakeX, profitX and
             // recordX bases below.
-            int[] tops = new int[] { 0, 23, 47, 76, 100 };
-            for (int i = 1; i < tops.Length - 1; i++)
+            int[] columnStarts = new int[] { 0, 23, 47, 76, 100 };
+            for (int i = 1; i < columnStarts.Length - 1; i++)
             {
-                int x = Width * tops[i] / 100;
+                int x = Width * columnStarts[i] / 100;
                 using (Pen divider = new Pen(Color.FromArgb(225, 231, 235), 1f))
                 {
                     g.DrawLine(divider, x, 12, x, Height - 12);
@@ -195,10 +195,10 @@ namespace PrivaVio
                 // the trailing label sits at 82. Long values overlap the next piece because
                 // nothing is measured.
                 g.DrawString(wins, recordFont, greenBrush, recordX, 27);
-                using (Font bureauFont = new Font(StringTable.GetString4(), 10f))
-                using (SolidBrush bureauBrush = new SolidBrush(Color.FromArgb(145, 157, 166)))
+                using (Font separatorFont = new Font(StringTable.GetString4(), 10f))
+                using (SolidBrush separatorBrush = new SolidBrush(Color.FromArgb(145, 157, 166)))
                 {
-                    g.DrawString(StringTable.GetString227(), bureauFont, bureauBrush, recordX + 22, 31);
+                    g.DrawString(StringTable.GetString227(), separatorFont, separatorBrush, recordX + 22, 31);
                 }
                 g.DrawString(losses, recordFont, redBrush, recordX + 60, 27);
                 using (Font detailFont = new Font(StringTable.GetString4(), 8f))
