@@ -563,7 +563,7 @@ namespace PrivaVio
             rect.Width -= 1;
             rect.Height -= 1;
             // Falls back to a fixed dark colour when the button has no parent.
-            var parentColor = Parent != null ? Parent.BackColor : Color.FromArgb(11, 24, 38);
+            var parentColor = Parent != null ? Parent.BackColor : ThemeDrawing.NavyColor;
             using (var parentBrush = new SolidBrush(parentColor))
             {
                 graphics.FillRectangle(parentBrush, rect);

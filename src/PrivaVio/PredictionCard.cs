@@ -11,6 +11,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using Licensing;
 using Resources;
 
 namespace PrivaVio
@@ -105,7 +106,7 @@ namespace PrivaVio
             using (SolidBrush shadow = new SolidBrush(Color.FromArgb(18, 27, 35, 18))) g.FillRectangle(shadow, new Rectangle(2, 2, Math.Max(1, Width - 2), Math.Max(1, Height - 2)));
             using (SolidBrush bg = new SolidBrush(Color.White)) g.FillRectangle(bg, r);
             using (Pen border = new Pen(Color.FromArgb(213, 222, 228))) g.DrawRectangle(border, r);
-            using (SolidBrush top = new SolidBrush(Color.FromArgb(198, 146, 55))) g.FillRectangle(top, 0, 0, Width, 4);
+            using (SolidBrush top = new SolidBrush(ThemeDrawing.GoldColor)) g.FillRectangle(top, 0, 0, Width, 4);
             using (Font small = new Font(StringTable.GetString4(), 7, FontStyle.Bold))
             using (SolidBrush gold = new SolidBrush(Color.FromArgb(184, 128, 40))) g.DrawString(StringTable.GetString230(), small, gold, 14, 14);
             using (Font model = new Font(StringTable.GetString4(), 11, FontStyle.Bold))
@@ -117,7 +118,7 @@ namespace PrivaVio
             using (SolidBrush badgeText = new SolidBrush(Color.FromArgb(42,143,44))) g.DrawString(StringTable.GetString232(), badgeFont, badgeText, Width-50, 20);
             // Blue for '闲', red for '庄', and gold for any other value, including the '—'
             // placeholder.
-            Color accent = predictedValue == '闲' ? Color.FromArgb(91, 132, 255) : predictedValue == '庄' ? Color.FromArgb(244, 91, 86) : Color.FromArgb(198, 146, 55);
+            Color accent = predictedValue == '闲' ? Color.FromArgb(91, 132, 255) : predictedValue == '庄' ? Color.FromArgb(244, 91, 86) : ThemeDrawing.GoldColor;
             // Checks run in order. No samples or paused shows the placeholder. Otherwise the value
             // appears once revealed, and the sealed text appears before that.
             string prediction = sampleSize == 0 || showAsPaused ? StringTable.GetString234() : (isRevealed ? predictedValue.ToString() : StringTable.GetString233());
@@ -131,7 +132,7 @@ namespace PrivaVio
             // paused. That includes warm-up, where the score is the reset 50.
             using (Font conf = new Font(StringTable.GetString7(), 17, FontStyle.Bold)) using (SolidBrush confBrush = new SolidBrush(Color.FromArgb(27, 42, 54))) g.DrawString((isRevealed && !showAsPaused ? confidenceScore.ToString() + StringTable.GetString240() : StringTable.GetString234()), conf, confBrush, Width - 70, 55);
             using (Font confLabel = new Font(StringTable.GetString4(), 7))
-            using (SolidBrush confLabelBrush = new SolidBrush(Color.FromArgb(112,128,139))) g.DrawString(StringTable.GetString241(), confLabel, confLabelBrush, Width - 66, 78);
+            using (SolidBrush confLabelBrush = new SolidBrush(ThemeDrawing.MutedColor)) g.DrawString(StringTable.GetString241(), confLabel, confLabelBrush, Width - 66, 78);
             // The grey track spans the width minus 14 px margins on each side.
             using (SolidBrush track = new SolidBrush(Color.FromArgb(232, 237, 240))) g.FillRectangle(track, 14, 102, Width-28, 5);
             // Revealed fill width is (Width−28)·score/100, multiplied before dividing. For
@@ -165,7 +166,7 @@ namespace PrivaVio
             // FixedDialog with no minimize or maximize, so the absolute control positions below
             // always fit the 500×324 client area.
             Text = StringTable.GetString253(); StartPosition = FormStartPosition.CenterParent; FormBorderStyle = FormBorderStyle.FixedDialog; MaximizeBox = false; MinimizeBox = false; ShowInTaskbar = false; ShowIcon = false; ClientSize = new Size(500, 324); BackColor = Color.FromArgb(247,249,250); Font = new Font(StringTable.GetString4(), 9F);
-            Panel top = new Panel { Dock = DockStyle.Top, Height = 82, BackColor = Color.FromArgb(11,24,38) }; Controls.Add(top);
+            Panel top = new Panel { Dock = DockStyle.Top, Height = 82, BackColor = ThemeDrawing.NavyColor }; Controls.Add(top);
             Label eyebrow = new Label { Text = StringTable.GetString256(), AutoSize = true, ForeColor = Color.FromArgb(178,193,203), Font = new Font(StringTable.GetString7(), 8F, FontStyle.Bold), Location = new Point(24,13) }; top.Controls.Add(eyebrow);
             Label title = new Label { Text = StringTable.GetString257(), AutoSize = true, ForeColor = Color.White, Font = new Font(StringTable.GetString4(), 16, FontStyle.Bold), Location = new Point(22,36) }; top.Controls.Add(title);
             Label intro = new Label { Text = StringTable.GetString258(), AutoSize = false, Location = new Point(24,101), Size = new Size(452,38), ForeColor = Color.FromArgb(75,91,103), Font = new Font(StringTable.GetString4(),9.5F) }; Controls.Add(intro);
@@ -188,7 +189,7 @@ namespace PrivaVio
         {
             Label num = new Label { Text=n, Location=new Point(12,y), Size=new Size(24,22), TextAlign=ContentAlignment.MiddleCenter, BackColor=Color.FromArgb(250,244,231), ForeColor=Color.FromArgb(155,105,29), Font=new Font(StringTable.GetString7(),8,FontStyle.Bold) }; p.Controls.Add(num);
             Label title=new Label { Text=t, AutoSize=true, Location=new Point(48,y-1), ForeColor=Color.FromArgb(27,42,54), Font=new Font(StringTable.GetString4(),9,FontStyle.Bold) }; p.Controls.Add(title);
-            Label desc=new Label { Text=d, AutoSize=true, Location=new Point(174,y+1), ForeColor=Color.FromArgb(112,128,139), Font=new Font(StringTable.GetString4(),8) }; p.Controls.Add(desc);
+            Label desc=new Label { Text=d, AutoSize=true, Location=new Point(174,y+1), ForeColor=ThemeDrawing.MutedColor, Font=new Font(StringTable.GetString4(),8) }; p.Controls.Add(desc);
         }
     }
 
@@ -200,7 +201,7 @@ namespace PrivaVio
         public DataReadyDialog()
         {
             Text = StringTable.GetString270(); StartPosition=FormStartPosition.CenterParent; FormBorderStyle=FormBorderStyle.FixedDialog; MaximizeBox=false; MinimizeBox=false; ShowInTaskbar=false; ClientSize=new Size(480,270); BackColor=Color.FromArgb(247,249,250); Font=new Font(StringTable.GetString4(),9F);
-            Panel top=new Panel { Dock=DockStyle.Top, Height=76, BackColor=Color.FromArgb(11,24,38) }; Controls.Add(top);
+            Panel top=new Panel { Dock=DockStyle.Top, Height=76, BackColor=ThemeDrawing.NavyColor }; Controls.Add(top);
             Label eyebrow=new Label { Text=StringTable.GetString256(), AutoSize=true, ForeColor=Color.FromArgb(178,193,203), Font=new Font(StringTable.GetString7(),8,FontStyle.Bold), Location=new Point(24,13) }; top.Controls.Add(eyebrow);
             Label title=new Label { Text=StringTable.GetString271(), AutoSize=true, ForeColor=Color.White, Font=new Font(StringTable.GetString4(),16,FontStyle.Bold), Location=new Point(22,33) }; top.Controls.Add(title);
             // Padding widens the label's back colour around its text, so it reads as a status
@@ -209,7 +210,7 @@ namespace PrivaVio
             Label body=new Label { Text=StringTable.GetString273(), AutoSize=true, ForeColor=Color.FromArgb(27,42,54), Font=new Font(StringTable.GetString4(),12,FontStyle.Bold), Location=new Point(24,145) }; Controls.Add(body);
             Label note=new Label { Text=StringTable.GetString274(), AutoSize=true, ForeColor=Color.FromArgb(102,119,131), Font=new Font(StringTable.GetString4(),10), Location=new Point(24,174) }; Controls.Add(note);
             Label note2=new Label { Text=StringTable.GetString275(), AutoSize=true, ForeColor=Color.FromArgb(145,157,166), Location=new Point(24,204) }; Controls.Add(note2);
-            Button ok=new Button { Text=StringTable.GetString276(), Location=new Point(326,218), Size=new Size(130,34), FlatStyle=FlatStyle.Flat, BackColor=Color.FromArgb(198,146,55), ForeColor=Color.White, Font=new Font(StringTable.GetString4(),9,FontStyle.Bold), Cursor=Cursors.Hand, DialogResult=DialogResult.OK }; ok.FlatAppearance.BorderColor=Color.FromArgb(234,202,128); ok.FlatAppearance.BorderSize=1; Controls.Add(ok);
+            Button ok=new Button { Text=StringTable.GetString276(), Location=new Point(326,218), Size=new Size(130,34), FlatStyle=FlatStyle.Flat, BackColor=ThemeDrawing.GoldColor, ForeColor=Color.White, Font=new Font(StringTable.GetString4(),9,FontStyle.Bold), Cursor=Cursors.Hand, DialogResult=DialogResult.OK }; ok.FlatAppearance.BorderColor=Color.FromArgb(234,202,128); ok.FlatAppearance.BorderSize=1; Controls.Add(ok);
             // Only AcceptButton is set, so Enter closes the form with OK and no Cancel button
             // exists.
             AcceptButton=ok;

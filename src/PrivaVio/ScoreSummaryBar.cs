@@ -11,6 +11,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using Licensing;
 using Resources;
 
 namespace PrivaVio
@@ -100,7 +101,7 @@ namespace PrivaVio
             {
                 g.DrawRectangle(border, rect);
             }
-            using (SolidBrush topLine = new SolidBrush(Color.FromArgb(198, 146, 55)))
+            using (SolidBrush topLine = new SolidBrush(ThemeDrawing.GoldColor))
             {
                 // The accent strip is two pixels high at y 1, just inside the border, and spans
                 // the full width minus the two border pixels.
@@ -388,7 +389,7 @@ namespace PrivaVio
                 g.DrawString(title, titleFont, titleBrush, 46, 6 + yOffset);
             }
             using (Font sequenceFont = new Font(StringTable.GetString7(), 6.4f, FontStyle.Regular))
-            using (SolidBrush sequenceBrush = new SolidBrush(Color.FromArgb(112, 128, 139)))
+            using (SolidBrush sequenceBrush = new SolidBrush(ThemeDrawing.MutedColor))
             {
                 g.DrawString(sequence, sequenceFont, sequenceBrush, 46, 29 + yOffset);
             }
